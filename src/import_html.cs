@@ -55,7 +55,7 @@ namespace Forex
                 // over "</td>" because "<" is listed first, so "<tr><td>123</td><td>x</td>" gives
                 // "", "tr>", "td>123", "/td>", "td>x", "/td>". Cell values therefore sit at even
                 // indexes (2, 4, 6, …), and the text after the first '>' is the value.
-                TextReader html = new StreamReader(path);
+                using TextReader html = new StreamReader(path);
                 string line = html.ReadLine();
 
                 string s_account = "";
@@ -217,7 +217,7 @@ namespace Forex
             List<html> l_html = new List<html>();
             try
             {
-                TextReader html = new StreamReader(path);
+                using TextReader html = new StreamReader(path);
                 string line = html.ReadLine();
 
                 string s_account = "";
