@@ -112,8 +112,8 @@ namespace Forex
                         continue;
                     }
 
-                    // Fee and bank-withdrawal rows have no swap or profit columns. Those are fixed
-                    // at 0, the close time equals the open time, and the commission is taken from
+                    // Fee and bank-withdrawal rows have no swap or commission columns. Those are
+                    // fixed at 0, the close time equals the open time, and the profit is taken from
                     // cell 10.
                     if (line.Contains("Withdrawal Fee") || line.Contains("Bank wdrl") || (line.Contains("Withdrawal #") && line.Contains("Fee")))
                     {
@@ -131,22 +131,22 @@ namespace Forex
                     s_open = parts[4].Substring(parts[4].IndexOf('>') + 1, parts[4].Length - parts[4].IndexOf('>') - 1);
                     s_type = parts[6].Substring(parts[6].IndexOf('>') + 1, parts[6].Length - parts[6].IndexOf('>') - 1);
                     s_close = s_open;
+                    s_commission = "0";
                     s_swap = "0";
-                    s_profit = "0";
-                    s_commission = parts[10].Substring(parts[10].IndexOf('>') + 1, parts[10].Length - parts[10].IndexOf('>') - 1);
+                    s_profit = parts[10].Substring(parts[10].IndexOf('>') + 1, parts[10].Length - parts[10].IndexOf('>') - 1);
 
-                    double d_swap = 0, d_profit = 0, d_comission = 0;
+                    double d_swap = 0, d_profit = 0, d_commission = 0;
                     // The '.' to ',' swap makes parsing depend on a current culture that uses a
                     // comma as the decimal separator. Under other cultures the results differ.
-                    bool bb_pr=double.TryParse(s_profit.Replace('.',','),out d_profit);
-                    bool bb =double.TryParse(s_commission.Replace('.', ','), out d_comission);
-                    bool bb_sw=double.TryParse(s_swap.Replace('.', ','), out d_swap);
+                    bool bb_sw=double.TryParse(s_swap.Replace('.',','),out d_swap);
+                    bool bb_pr =double.TryParse(s_profit.Replace('.', ','), out d_profit);
+                    bool bb_cm=double.TryParse(s_commission.Replace('.', ','), out d_commission);
 
-                    // A row is kept only if profit and commission both parse. A swap that fails to
+                    // A row is kept only if profit and swap both parse. A commission that fails to
                     // parse stays 0 and does not drop the row.
-                    if (bb && bb_pr)
+                    if (bb_pr && bb_sw)
                     {
-                        html h = new html(s_ticket, s_open, s_close, s_type, d_profit, d_comission, d_swap,path);
+                        html h = new html(s_ticket, s_open, s_close, s_type, d_swap, d_profit, d_commission,path);
                         l_html.Add(h);
                     }
 
@@ -172,23 +172,23 @@ namespace Forex
                         break;
 
 			// In this layout the time comes before the ticket, so open and close both take cell 2.
-			// Type is in cell 8, and swap, profit and commission are in cells 18, 20 and 22.
+			// Type is in cell 8, and commission, swap and profit are in cells 18, 20 and 22.
 			s_ticket = parts[4].Substring(parts[4].IndexOf('>') + 1,parts[4].Length - parts[4].IndexOf('>') - 1);
             		s_open = parts[2].Substring(parts[2].IndexOf('>') + 1, parts[2].Length - parts[2].IndexOf('>') - 1);
             		s_type = parts[8].Substring(parts[8].IndexOf('>') + 1, parts[8].Length - parts[8].IndexOf('>') - 1);
             		s_close = parts[2].Substring(parts[2].IndexOf('>') + 1, parts[2].Length - parts[2].IndexOf('>') - 1);
-            		s_swap = parts[18].Substring(parts[18].IndexOf('>') + 1, parts[18].Length - parts[18].IndexOf('>') - 1);
-            		s_profit = parts[20].Substring(parts[20].IndexOf('>') + 1, parts[20].Length - parts[20].IndexOf('>') - 1);
-            		s_commission = parts[22].Substring(parts[22].IndexOf('>') + 1, parts[22].Length - parts[22].IndexOf('>') - 1);
+            		s_commission = parts[18].Substring(parts[18].IndexOf('>') + 1, parts[18].Length - parts[18].IndexOf('>') - 1);
+            		s_swap = parts[20].Substring(parts[20].IndexOf('>') + 1, parts[20].Length - parts[20].IndexOf('>') - 1);
+            		s_profit = parts[22].Substring(parts[22].IndexOf('>') + 1, parts[22].Length - parts[22].IndexOf('>') - 1);
 
-                    double d_swap = 0, d_profit = 0, d_comission = 0;
-                    bool bb = double.TryParse(s_profit.Replace('.', ','), out d_profit);
-                    bool bb_2 = double.TryParse(s_commission.Replace('.', ','), out d_comission);
+                    double d_swap = 0, d_profit = 0, d_commission = 0;
                     bool bb_sw = double.TryParse(s_swap.Replace('.', ','), out d_swap);
+                    bool bb_pr = double.TryParse(s_profit.Replace('.', ','), out d_profit);
+                    bool bb_cm = double.TryParse(s_commission.Replace('.', ','), out d_commission);
 
-                    if (bb && bb_2)
+                    if (bb_sw && bb_pr)
                     {
-                        html h = new html(s_ticket, s_open, s_close, s_type, d_profit, d_comission, d_swap, path);
+                        html h = new html(s_ticket, s_open, s_close, s_type, d_swap, d_profit, d_commission, path);
                         l_html.Add(h);
                     }
                 }
@@ -282,7 +282,7 @@ namespace Forex
                     }
 
                    
-                    // Same fee handling as in WczytajHTML_Meta5: swap and profit are fixed at 0,
+                    // Same fee handling as in WczytajHTML_Meta5: swap and commission are fixed at 0,
                     // and the close time equals the open time.
                     if (line.Contains("Withdrawal Fee") || line.Contains("Bank wdrl") || (line.Contains("Withdrawal #") && line.Contains("Fee")) )
                     {
@@ -300,19 +300,19 @@ namespace Forex
                     s_open = parts[4].Substring(parts[4].IndexOf('>') + 1, parts[4].Length - parts[4].IndexOf('>') - 1);
                     s_type = parts[6].Substring(parts[6].IndexOf('>') + 1, parts[6].Length - parts[6].IndexOf('>') - 1);
                     s_close = s_open;
+                    s_commission = "0";
                     s_swap = "0";
-                    s_profit = "0";
-                    s_commission = parts[10].Substring(parts[10].IndexOf('>') + 1, parts[10].Length - parts[10].IndexOf('>') - 1);
+                    s_profit = parts[10].Substring(parts[10].IndexOf('>') + 1, parts[10].Length - parts[10].IndexOf('>') - 1);
 
 
-                    double d_swap = 0, d_profit = 0, d_comission = 0;
-                    bool bb_pr=double.TryParse(s_profit.Replace('.',','),out d_profit);
-                    bool bb = double.TryParse(s_commission.Replace('.', ','), out d_comission);
-                    bool bb_sw=double.TryParse(s_swap.Replace('.', ','), out d_swap);
+                    double d_swap = 0, d_profit = 0, d_commission = 0;
+                    bool bb_sw=double.TryParse(s_swap.Replace('.',','),out d_swap);
+                    bool bb_pr = double.TryParse(s_profit.Replace('.', ','), out d_profit);
+                    bool bb_cm=double.TryParse(s_commission.Replace('.', ','), out d_commission);
 
-                    if (bb && bb_pr)
+                    if (bb_pr && bb_sw)
                     {
-                        html h = new html(s_ticket, s_open, s_close, s_type, d_profit, d_comission, d_swap,path);
+                        html h = new html(s_ticket, s_open, s_close, s_type, d_swap, d_profit, d_commission,path);
                         l_html.Add(h);
                     }
                     
@@ -341,28 +341,28 @@ namespace Forex
 			string[] parts = line.Split(new string[] { "<", "</td>" }, StringSplitOptions.None);
 		
                     // Any closed-trade row shorter than 28 pieces ends reading of the whole file.
-                    // Cell 28 must exist for the commission.
+                    // Cell 28 must exist for the profit.
                     if (parts.Length < 28 && !b_meta4)
                         break;
 
-			// Closed-trade layout: ticket in cell 2, open in 4, type in 6, close in 18, swap in
-			// 22, profit in 26 and commission in 28.
+			// Closed-trade layout: ticket in cell 2, open in 4, type in 6, close in 18, commission
+			// in 22, swap in 26 and profit in 28.
 			s_ticket = parts[2].Substring(parts[2].IndexOf('>') + 1, parts[2].Length - parts[2].IndexOf('>') - 1);
             		s_open = parts[4].Substring(parts[4].IndexOf('>') + 1, parts[4].Length - parts[4].IndexOf('>') - 1);
             		s_type = parts[6].Substring(parts[6].IndexOf('>') + 1, parts[6].Length - parts[6].IndexOf('>') - 1);
             		s_close = parts[18].Substring(parts[18].IndexOf('>') + 1, parts[18].Length - parts[18].IndexOf('>') - 1);
-            		s_swap = parts[22].Substring(parts[22].IndexOf('>') + 1, parts[22].Length - parts[22].IndexOf('>') - 1);
-            		s_profit = parts[26].Substring(parts[26].IndexOf('>') + 1, parts[26].Length - parts[26].IndexOf('>') - 1);
-            		s_commission = parts[28].Substring(parts[28].IndexOf('>') + 1, parts[28].Length - parts[28].IndexOf('>') - 1);
+            		s_commission = parts[22].Substring(parts[22].IndexOf('>') + 1, parts[22].Length - parts[22].IndexOf('>') - 1);
+            		s_swap = parts[26].Substring(parts[26].IndexOf('>') + 1, parts[26].Length - parts[26].IndexOf('>') - 1);
+            		s_profit = parts[28].Substring(parts[28].IndexOf('>') + 1, parts[28].Length - parts[28].IndexOf('>') - 1);
 
-                    double d_swap = 0, d_profit = 0, d_comission = 0;
-                    bool bb = double.TryParse(s_profit.Replace('.',','), out d_profit);
-                    bool bb_2 = double.TryParse(s_commission.Replace('.', ','), out d_comission);
-                    bool bb_sw = double.TryParse(s_swap.Replace('.', ','), out d_swap);
+                    double d_swap = 0, d_profit = 0, d_commission = 0;
+                    bool bb_sw = double.TryParse(s_swap.Replace('.',','), out d_swap);
+                    bool bb_pr = double.TryParse(s_profit.Replace('.', ','), out d_profit);
+                    bool bb_cm = double.TryParse(s_commission.Replace('.', ','), out d_commission);
 
-                    if (bb && bb_2)
+                    if (bb_sw && bb_pr)
                     {
-                        html h = new html(s_ticket, s_open, s_close, s_type, d_profit, d_comission, d_swap, path);
+                        html h = new html(s_ticket, s_open, s_close, s_type, d_swap, d_profit, d_commission, path);
                         l_html.Add(h);
                     }
                     
@@ -390,18 +390,18 @@ namespace Forex
                         s_open = parts[2].Substring(parts[2].IndexOf('>') + 1, parts[2].Length - parts[2].IndexOf('>') - 1);
                         s_type = parts[8].Substring(parts[8].IndexOf('>') + 1, parts[8].Length - parts[8].IndexOf('>') - 1);
                         s_close = parts[2].Substring(parts[2].IndexOf('>') + 1, parts[2].Length - parts[2].IndexOf('>') - 1);
-                        s_swap = parts[18].Substring(parts[18].IndexOf('>') + 1, parts[18].Length - parts[18].IndexOf('>') - 1);
-                        s_profit = parts[20].Substring(parts[20].IndexOf('>') + 1, parts[20].Length - parts[20].IndexOf('>') - 1);
-                        s_commission = parts[22].Substring(parts[22].IndexOf('>') + 1, parts[22].Length - parts[22].IndexOf('>') - 1);
+                        s_commission = parts[18].Substring(parts[18].IndexOf('>') + 1, parts[18].Length - parts[18].IndexOf('>') - 1);
+                        s_swap = parts[20].Substring(parts[20].IndexOf('>') + 1, parts[20].Length - parts[20].IndexOf('>') - 1);
+                        s_profit = parts[22].Substring(parts[22].IndexOf('>') + 1, parts[22].Length - parts[22].IndexOf('>') - 1);
 
-                        double d_swap = 0, d_profit = 0, d_comission = 0;
-                        bool bb = double.TryParse(s_profit.Replace('.', ','), out d_profit);
-                        bool bb_2 = double.TryParse(s_commission.Replace('.', ','), out d_comission);
+                        double d_swap = 0, d_profit = 0, d_commission = 0;
                         bool bb_sw = double.TryParse(s_swap.Replace('.', ','), out d_swap);
+                        bool bb_pr = double.TryParse(s_profit.Replace('.', ','), out d_profit);
+                        bool bb_cm = double.TryParse(s_commission.Replace('.', ','), out d_commission);
 
-                        if (bb && bb_2)
+                        if (bb_sw && bb_pr)
                         {
-                            html h = new html(s_ticket, s_open, s_close, s_type, d_profit, d_comission, d_swap, path);
+                            html h = new html(s_ticket, s_open, s_close, s_type, d_swap, d_profit, d_commission, path);
                             l_html.Add(h);
                         }
                     }
