@@ -65,7 +65,7 @@ namespace Forex
                 int i = 0;
 
                 bool b_meta4 = false;
-                bool b_opentrades = false;
+                bool b_deals = false;
                 while (line != null)
                 {
                     if (line.Contains("Account:"))
@@ -102,11 +102,11 @@ namespace Forex
                     // everything after the first match is treated as deals.
                     if (line.Contains("Deals"))
                     {
-                        b_opentrades = true;
+                        b_deals = true;
 
                     }
 
-                    if (!b_opentrades)
+                    if (!b_deals)
                     {
                         line = html.ReadLine();
                         continue;
@@ -152,8 +152,8 @@ namespace Forex
 
                 }
 
-        // open trades 
-                if ((line.Contains("sell")  || line.Contains("buy"))  && (!line.Contains("cancelled") && !line.Contains("deleted") && !line.Contains("expiration")) && b_opentrades)
+        // deals
+                if ((line.Contains("sell")  || line.Contains("buy"))  && (!line.Contains("cancelled") && !line.Contains("deleted") && !line.Contains("expiration")) && b_deals)
                 {
                     string s_ticket = "";
                     string s_open = "";
@@ -227,7 +227,7 @@ namespace Forex
                 int i = 0;
 
                 bool b_meta4 = false;
-                bool b_opentrades = false;
+                bool b_deals = false;
                 while (line != null)
                 {
                     // Reading stops at the open-trades section. Only rows above it are returned.
@@ -371,8 +371,8 @@ namespace Forex
 		
 		
                     // Same deal layout as in WczytajHTML_Meta5. This branch only runs while
-                    // b_opentrades is true.
-                    if ((line.Contains("sell") || line.Contains("buy")) && (!line.Contains("cancelled") && !line.Contains("deleted") && !line.Contains("expiration")) && b_opentrades)
+                    // b_deals is true.
+                    if ((line.Contains("sell") || line.Contains("buy")) && (!line.Contains("cancelled") && !line.Contains("deleted") && !line.Contains("expiration")) && b_deals)
                     {
                         string s_ticket = "";
                         string s_open = "";
